@@ -28,11 +28,17 @@ namespace json接收和解析
             {
                 File.WriteAllText(path2, "");
             }
+            string server = "203.0.113.10";
+            string path3 = AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\server.txt";
+            if (File.Exists(path3))
+            {
+                server = File.ReadAllText(path3).Trim();
+            }
             if (args.Length != 0)
             {
                 // The server address is pinged first, and every mode, including start, is skipped
                 // when the reply does not arrive within 1000 ms.
-                if (PingIp("203.0.113.10") == true)
+                if (PingIp(server) == true)
                 {
                     Console.WriteLine("正在连接服务器");
                     if (args[0] == "playlist")
@@ -42,7 +48,7 @@ namespace json接收和解析
                             Console.WriteLine("正在连接歌单网址");
                             // args[1] is required for playlist and song; with only one argument
                             // this indexing throws.
-                            WebcodeJson = HttpUitls.Get("http://203.0.113.10:3000/playlist/detail?id=" + args[1]);
+                            WebcodeJson = HttpUitls.Get("http://" + server + ":3000/playlist/detail?id=" + args[1]);
                             if (WebcodeJson == "")
                             {
                                 Console.WriteLine("歌单地址错误");
@@ -95,7 +101,7 @@ namespace json接收和解析
                             name = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\playlistname.txt", Encoding.Default);
                             id = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\playlistid.txt", Encoding.Default);
                         }
-                        WebcodeJson = HttpUitls.Get("http://203.0.113.10:3000/song/detail?ids=" + args[1]);
+                        WebcodeJson = HttpUitls.Get("http://" + server + ":3000/song/detail?ids=" + args[1]);
                         if (WebcodeJson == "")
                         {
                             Console.WriteLine("歌曲地址错误");
