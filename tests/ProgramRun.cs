@@ -3,6 +3,7 @@ using System.Diagnostics;
 // Each test gets a fresh copy of the built program, its server setting pointing at this machine.
 public abstract class ProgramRun : IDisposable
 {
+    protected const string Player = "music player started (stand-in)";
     static readonly string Built = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src/bin/Debug/net48"));
     protected readonly string dir = Directory.CreateTempSubdirectory("json").FullName;
 

@@ -2,8 +2,6 @@ using Xunit;
 
 public class ProgramTests : ProgramRun
 {
-    const string Player = "music player started (stand-in)";
-
     [Fact]
     public void FirstStartMakesSettingsWithoutPinging()
     {
