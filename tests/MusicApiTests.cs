@@ -25,8 +25,6 @@ public class MusicApi : IDisposable
 
 public class MusicApiTests : ProgramRun, IClassFixture<MusicApi>
 {
-    string Read(string file) => File.ReadAllText(Config(file));
-
     void WriteList(string names, string ids)
     {
         File.WriteAllText(Config("playlistname.txt"), names);

@@ -20,6 +20,8 @@ public abstract class ProgramRun : IDisposable
 
     protected string Config(string file) => Path.Combine(dir, "musicplayer", "config", file);
 
+    protected string Read(string file) => File.ReadAllText(Config(file));
+
     // Runs the program as a user does, under mono; offline runs it in a new network namespace.
     protected string Run(string args, bool offline = false)
     {

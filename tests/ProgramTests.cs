@@ -6,12 +6,12 @@ public class ProgramTests : ProgramRun
     public void FirstStartMakesSettingsWithoutPinging()
     {
         Assert.Equal("", Run("", offline: true));
-        Assert.Equal("100", File.ReadAllText(Config("volume.txt")));
-        Assert.Equal("", File.ReadAllText(Config("currentsongid.txt")));
+        Assert.Equal("100", Read("volume.txt"));
+        Assert.Equal("", Read("currentsongid.txt"));
 
         File.WriteAllText(Config("volume.txt"), "35");
         Run("", offline: true);
-        Assert.Equal("35", File.ReadAllText(Config("volume.txt")));
+        Assert.Equal("35", Read("volume.txt"));
     }
 
     [Fact]
@@ -19,7 +19,7 @@ public class ProgramTests : ProgramRun
     {
         File.WriteAllText(Config("currentsongid.txt"), "42");
         Assert.Contains(Player, Run("start"));
-        Assert.Equal("", File.ReadAllText(Config("currentsongid.txt")));
+        Assert.Equal("", Read("currentsongid.txt"));
     }
 
     [Fact]
@@ -29,6 +29,6 @@ public class ProgramTests : ProgramRun
         string output = Run("start", offline: true);
         Assert.Contains("惊了,没连上服务器，去找作者吧", output);
         Assert.DoesNotContain(Player, output);
-        Assert.Equal("42", File.ReadAllText(Config("currentsongid.txt")));
+        Assert.Equal("42", Read("currentsongid.txt"));
     }
 }
