@@ -48,7 +48,7 @@ namespace json接收和解析
                             Console.WriteLine("正在连接歌单网址");
                             // args[1] is required for playlist and song; with only one argument
                             // this indexing throws.
-                            WebcodeJson = HttpUitls.Get("http://" + server + ":3000/playlist/detail?id=" + args[1]);
+                            WebcodeJson = HttpUtils.Get("http://" + server + ":3000/playlist/detail?id=" + args[1]);
                             if (WebcodeJson == "")
                             {
                                 Console.WriteLine("歌单地址错误");
@@ -101,7 +101,7 @@ namespace json接收和解析
                             name = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\playlistname.txt", Encoding.Default);
                             id = File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\playlistid.txt", Encoding.Default);
                         }
-                        WebcodeJson = HttpUitls.Get("http://" + server + ":3000/song/detail?ids=" + args[1]);
+                        WebcodeJson = HttpUtils.Get("http://" + server + ":3000/song/detail?ids=" + args[1]);
                         if (WebcodeJson == "")
                         {
                             Console.WriteLine("歌曲地址错误");
@@ -182,7 +182,7 @@ namespace json接收和解析
             }
             return m_Flag;
         }
-        public class HttpUitls
+        public class HttpUtils
         {
             public static string Get(string Url)
             {
@@ -221,10 +221,9 @@ namespace json接收和解析
                 System.Net.HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
                 request.Method = "POST";
                 request.Referer = Referer;
-                string postData = Data;
                 // The body is sent as UTF-8, and ContentLength is the byte count, not the
                 // character count. For example, "a=中" is 3 characters but 5 bytes.
-                byte[] byteArray = Encoding.UTF8.GetBytes(postData);
+                byte[] byteArray = Encoding.UTF8.GetBytes(Data);
                 request.ContentType = "application/x-www-form-urlencoded";
                 request.ContentLength = byteArray.Length;
                 // The request stream is still open when GetResponse is called, and it is closed
