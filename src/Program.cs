@@ -28,14 +28,14 @@ namespace json接收和解析
             {
                 File.WriteAllText(path2, "");
             }
-            string server = "203.0.113.10";
-            string path3 = AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\server.txt";
-            if (File.Exists(path3))
-            {
-                server = File.ReadAllText(path3).Trim();
-            }
             if (args.Length != 0)
             {
+                string server = "203.0.113.10";
+                string path3 = AppDomain.CurrentDomain.BaseDirectory + "\\musicplayer\\config\\server.txt";
+                if (File.Exists(path3))
+                {
+                    server = File.ReadAllText(path3).Trim();
+                }
                 // The server address is pinged first, and every mode, including start, is skipped
                 // when the reply does not arrive within 1000 ms.
                 if (PingIp(server) == true)
